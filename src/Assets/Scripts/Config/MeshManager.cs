@@ -224,8 +224,7 @@ public class MeshManager : MonoBehaviour
         Instance.meshParent.transform.localScale = new Vector3(-1, 1, 1);
 
         //メッセージウィンドウ表示中はメッシュすら表示しない
-        GameObject message = GameObject.Find("MessagePanel");
-        if (message.GetComponent<Image>().enabled)
+        if (GameObject.Find("MessagePanel").GetComponent<Image>().enabled)
         {
             meshRenderer.enabled = false;
         }
