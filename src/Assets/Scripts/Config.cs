@@ -513,7 +513,7 @@ public class Config : MonoBehaviour
                 }
                 else if (Config.Instance.conMenuTog[1].isOn)
                 {
-                    if (Array.IndexOf(Config.Instance.saveFiles, Application.dataPath + String.Format("\\StreamingAssets\\Save\\Data{0}.json", i)) != -1)
+                    if (Array.IndexOf(Config.Instance.saveFiles, Path.Combine(Application.dataPath + "\\StreamingAssets\\Save", String.Format("Data{0}.json", i))) != -1)
                     {
                         string dialogMsg = String.Format("Data{0}をロードしますが\r\nよろしいですか？", i);
                         Message.Instance.ShowDialogMessage(dialogMsg);
