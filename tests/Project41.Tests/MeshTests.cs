@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Xunit;
+using Vector3 = UnityEngine.Vector3;
+
+public class MeshTests : Scene
+{
+    static float Area(List<Vector3> v, List<int> indices)
+    {
+        float area = 0;
+        for (int i = 0; i < indices.Count; i += 3)
+        {
+            Vector3 a = v[indices[i + 1]] - v[indices[i]], b = v[indices[i + 2]] - v[indices[i]];
+            area += System.Math.Abs(a.x * b.y - a.y * b.x) / 2;
+        }
+        return area;
+    }
+
+    [Fact]
+    public void PolygonsAreCutIntoTrianglesThatCoverThem()
+    {
+        Open(Model("poly", "v 0 0 0\nv 2 0 0\nv 2 2 0\nv 0 2 0\nv 1 3 0\n" +
+            "usemtl Quad\nf 1 2 3 4\nusemtl Pentagon\nf 1 2 3 5 4\n", "newmtl Quad\nKd 1 1 1\nnewmtl Pentagon\nKd 1 1 1\n"));
+
+        List<int> quad = MeshManager.Instance.subMap[0].indices, pentagon = MeshManager.Instance.subMap[1].indices;
+        Assert.Equal(6, quad.Count);
+        Assert.Equal(9, pentagon.Count);
+        Assert.Equal(4, Area(MeshManager.Instance.vertMap, quad), 4);
+        Assert.Equal(5, Area(MeshManager.Instance.vertMap, pentagon), 4);
+        Assert.Equal(new[] { 4, 5, 6, 7, 8 }, pentagon.Distinct().OrderBy(i => i));
+    }
+
+    [Fact]
+    public void KdColoursAreGammaCorrectedAndMapKdTexturesReadFromTheTexturesFolder()
+    {
+        string obj = Model("tex", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Colour\nf 1 2 3\nusemtl Picture\nf 1 2 3\n",
+            "newmtl Colour\nKd 0.5 0.25 1\nnewmtl Picture\nmap_Kd C:\\art\\pic.png\n");
+        Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(obj), "textures"));
+        using (Bitmap bitmap = new Bitmap(3, 2))
+        {
+            bitmap.SetPixel(0, 1, System.Drawing.Color.FromArgb(255, 10, 20, 30));
+            bitmap.Save(Path.Combine(Path.GetDirectoryName(obj), "textures", "pic.png"));
+        }
+        Open(obj);
+
+        string mesh = Run("show MeshObject");
+        Assert.Contains("material 0: shader Universal Render Pipeline/Unlit, texture 2x2 first pixel (186, 136, 255, 255)", mesh);
+        Assert.Contains("material 1: shader Universal Render Pipeline/Unlit, texture 3x2 first pixel (10, 20, 30, 255)", mesh);
+        Assert.False(MessageShown);
+    }
+
+    [Fact]
+    public void AMissingTextureGivesAMessageAndGrey()
+    {
+        Open(Model("lost", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Picture\nf 1 2 3\n", "newmtl Picture\nmap_Kd lost.png\n"));
+
+        Assert.EndsWith("lost.png\r\nがありません", MessageText);
+        Assert.Contains("texture 2x2 first pixel (128, 128, 128, 255)", Run("show MeshObject"));
+    }
+}
