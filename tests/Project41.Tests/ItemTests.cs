@@ -5,7 +5,7 @@ using Xunit;
 
 public class ItemTests : Scene
 {
-    const string BoxObj = "v 2 1 5\nv 4 1 5\nv 4 3 5\nv 2 3 5\nv 2 1 7\nv 4 1 7\nv 4 3 7\nv 2 3 7\n" +
+    const string BoxObj = "v 2 0 5\nv 4 0 5\nv 4 2 5\nv 2 2 5\nv 2 0 7\nv 4 0 7\nv 4 2 7\nv 2 2 7\n" +
         "usemtl Grey\nf 1 2 3 4\nf 5 8 7 6\nf 1 5 6 2\nf 4 3 7 8\nf 1 4 8 5\nf 2 6 7 3\n";
     const string BoxMtl = "newmtl Grey\nKd 0.5 0.5 0.5\n";
 
@@ -24,7 +24,7 @@ public class ItemTests : Scene
         Assert.Contains("parent Item0P", item);
         Assert.Contains("MeshFilter: 24 vertices", item);
         Assert.Contains("first pixel (186, 186, 186, 255)", item);
-        Assert.Equal(new Vector3(3, 2, 6), GameObject.Find("Item0P").transform.position);
+        Assert.Equal(new Vector3(3, 1, 6), GameObject.Find("Item0P").transform.position);
         Assert.Equal(new Vector3(-1, 1, 1), GameObject.Find("Item0P").transform.localScale);
     }
 
@@ -54,7 +54,7 @@ public class ItemTests : Scene
         Run("show ItemConfig", "key LeftShift W", "set ItemSelect value 1", "call AddItemConfig ItemSelect");
         Assert.Equal("Item0,Item1", Options);
         Assert.Contains("submesh 0: 36 indices LineStrip", Run("show Item1"));
-        Assert.Equal(0, Vector3.Angle(Camera.main.transform.localRotation * new Vector3(0, 0, 1), new Vector3(3, 2, 6) - Camera.main.transform.position), 1);
+        Assert.Equal(0, Vector3.Angle(Camera.main.transform.localRotation * new Vector3(0, 0, 1), new Vector3(3, 1, 6) - Camera.main.transform.position), 1);
         Assert.Equal("3", Get<TMP_InputField>("ItemXPos").text);
 
         Run("set ItemXPos text 8", "call AddItemConfig XPosition", "set ItemYAng text 45", "call AddItemConfig YAngle", "set ItemZScl text 2", "call AddItemConfig ZScale");

@@ -17,7 +17,9 @@ public class OpeningTests : Scene
         Assert.Contains("first pixel (255, 0, 0, 255)", mesh);
         Assert.Contains("first pixel (0, 0, 255, 255)", mesh);
         Assert.Contains("parent MeshParent", mesh);
+        Assert.Equal(Vector3.zero, GameObject.Find("MeshParent").transform.position);
         Assert.Contains("MeshFilter: 6 vertices", Run("show Ground"));
+        Assert.Equal(0, Ground.Instance.vertMap[0].y);
         Assert.Contains("no such object: OpenScene", Run("show OpenScene"));
         Assert.Equal(MeshManager.Instance.MaxY + 1.5f, Camera.main.transform.position.y);
         Run("key X");

@@ -71,6 +71,21 @@ public class SaveLoadTests : Scene
     }
 
     [Fact]
+    public void ASaveAfterEveryItemIsDeletedLoadsBackWithoutItems()
+    {
+        Open(Cube());
+        AddItem(Cube("item"));
+        SaveTo(0);
+        Run("key X", "key LeftShift W", "call AddItemConfig ItemDestroyButton", "call Message YesButton", "key LeftShift W");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("AddItem"));
+        SaveTo(0);
+
+        Run("set Save isOn false", "set Load isOn true", "call Config SaveLoad", "set Data0 isOn true", "call Config SaveList", "call Message YesButton");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("AddItem"));
+        Assert.Contains("MeshFilter: 24 vertices", Run("show MeshObject"));
+    }
+
+    [Fact]
     public void TheOpeningScreenLoadsASlotAndEntersTheScene()
     {
         Open(Cube());

@@ -167,27 +167,27 @@ public class AdditionalItems : MonoBehaviour
                 var szfloat = (float)Math.Round(z, 4, MidpointRounding.AwayFromZero);
                 items[iNum].objVertex.Add(new Vector3(sxfloat, syfloat, szfloat)); //objファイルにある頂点情報を追加
                 //配置枠描写のための座標最大・最小値検索
-                if (items[iNum].MaxX < sxfloat || items[iNum].MaxX == 0f)
+                if (items[iNum].MaxX < sxfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MaxX = sxfloat;
                 }
-                if (items[iNum].MaxY < syfloat || items[iNum].MaxY == 0f)
+                if (items[iNum].MaxY < syfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MaxY = syfloat;
                 }
-                if (items[iNum].MaxZ < szfloat || items[iNum].MaxZ == 0f)
+                if (items[iNum].MaxZ < szfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MaxZ = szfloat;
                 }
-                if (items[iNum].MinX > sxfloat || items[iNum].MinX == 0f)
+                if (items[iNum].MinX > sxfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MinX = sxfloat;
                 }
-                if (items[iNum].MinY > syfloat || items[iNum].MinY == 0f)
+                if (items[iNum].MinY > syfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MinY = syfloat;
                 }
-                if (items[iNum].MinZ > szfloat || items[iNum].MinZ == 0f)
+                if (items[iNum].MinZ > szfloat || items[iNum].objVertex.Count == 1)
                 {
                     items[iNum].MinZ = szfloat;
                 }

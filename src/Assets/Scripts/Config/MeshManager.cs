@@ -117,12 +117,12 @@ public class MeshManager : MonoBehaviour
                 float y1 = (float)Math.Round(y, 4, MidpointRounding.AwayFromZero);
                 float z1 = (float)Math.Round(z, 4, MidpointRounding.AwayFromZero);
                 objVertex.Add(new Vector3(x1, y1, z1));
-                if (MaxX < x1 || MaxX == 0) { MaxX = x1; }
-                if (MaxY < y1 || MaxY == 0) { MaxY = y1; }
-                if (MaxZ < z1 || MaxZ == 0) { MaxZ = z1; }
-                if (MinX > x1 || MinX == 0) { MinX = x1; }
-                if (MinY > y1 || MinY == 0) { MinY = y1; }
-                if (MinZ > z1 || MinZ == 0) { MinZ = z1; }
+                if (MaxX < x1 || objVertex.Count == 1) { MaxX = x1; }
+                if (MaxY < y1 || objVertex.Count == 1) { MaxY = y1; }
+                if (MaxZ < z1 || objVertex.Count == 1) { MaxZ = z1; }
+                if (MinX > x1 || objVertex.Count == 1) { MinX = x1; }
+                if (MinY > y1 || objVertex.Count == 1) { MinY = y1; }
+                if (MinZ > z1 || objVertex.Count == 1) { MinZ = z1; }
             }
             else if (line[0] == "vn")
             {
