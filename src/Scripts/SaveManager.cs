@@ -20,6 +20,7 @@ public class SaveManager : MonoBehaviour
     public void SAVE()
     {
         string json;
+        data = new SaveData();
 
         for (int i = 0; i < Config.Instance.saveListTog.Length; i++)
         {
