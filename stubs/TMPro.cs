@@ -33,6 +33,7 @@ namespace TMPro
             value = 0;
         }
 
+        public void SetValueWithoutNotify(int input) => value = input;
         public void AddOptions(List<string> names) => options.AddRange(names.Select(n => new OptionData { text = n }));
     }
 }

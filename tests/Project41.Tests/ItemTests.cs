@@ -84,6 +84,11 @@ public class ItemTests : Scene
         Run("set Rename text Chair", "call AddItemConfig ItemRename");
         Assert.Equal("Chair,Item1", Options);
         Assert.Equal("Chair", Get<AdditionalItems>("Item0").usersName);
+
+        Run("set ItemSelect value 1", "call AddItemConfig ItemSelect", "set Rename text Desk", "call AddItemConfig ItemRename", "set ItemYAng text 45", "call AddItemConfig YAngle");
+        Assert.Equal("Chair,Desk", Options);
+        Assert.Equal(45, Get<AdditionalItems>("Item1").itemAngle.y);
+        Assert.Equal(0, Get<AdditionalItems>("Item0").itemAngle.y);
     }
 
     [Fact]

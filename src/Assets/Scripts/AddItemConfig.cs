@@ -299,6 +299,7 @@ public class AddItemConfig : MonoBehaviour
             Instance.itemList[Instance.dropdown.value] = Instance.rename.text;
             Instance.dropdown.ClearOptions();
             Instance.dropdown.AddOptions(Instance.itemList);
+            Instance.dropdown.SetValueWithoutNotify(Instance.itemList.IndexOf(Instance.rename.text)); //ClearOptionsで0に戻った選択を名称変更したアイテムに戻す
         }
     }
 
