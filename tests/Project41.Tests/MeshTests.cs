@@ -59,4 +59,14 @@ public class MeshTests : Scene
         Assert.EndsWith("lost.png\r\nがありません", MessageText);
         Assert.Contains("texture 2x2 first pixel (128, 128, 128, 255)", Run("show MeshObject"));
     }
+
+    [Fact]
+    public void FacesBeforeAnyUsemtlGetASubmeshOfTheirOwn()
+    {
+        Open(Model("plain", "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nf 1 2 3 4\n", null));
+        Assert.Contains("MeshFilter: 4 vertices\n    submesh 0: 6 indices Triangles", Run("show MeshObject"));
+
+        AddItem(Model("mixed", "v 0 0 0\nv 1 0 0\nv 1 1 0\nf 1 2 3\nusemtl Red\nf 1 2 3\n", "newmtl Red\nKd 1 0 0\n"));
+        Assert.Contains("submesh 0: 3 indices Triangles\n    submesh 1: 3 indices Triangles", Run("show Item0"));
+    }
 }

@@ -137,6 +137,11 @@ public class AdditionalItems : MonoBehaviour
                 Message.Instance.OKButtonDisplay();
             }
         }
+        //usemtlより前に面がある（usemtlがない）場合、名前のないマテリアルを先頭に置く
+        if (items[iNum].objLines.TakeWhile(o => o.IndexOf("usemtl ") < 0).Any(o => o.StartsWith("f ")))
+        {
+            items[iNum].objLines = items[iNum].objLines.Prepend("usemtl ");
+        }
         //objファイルにあるマテリアルの数だけサブメッシュのマテリアルを作成（すべてにテクスチャが貼ってあるとはかぎらない）
         IEnumerable<string> collection1 = items[iNum].objLines.Where(o => o.IndexOf("usemtl ") >= 0);
         items[iNum].mesh.subMeshCount = collection1.Count(); //サブメッシュ作成
