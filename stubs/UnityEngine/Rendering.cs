@@ -34,7 +34,14 @@ namespace UnityEngine
             }
         }
 
-        public void SetVertices(List<Vector3> inVertices) => vertexList = inVertices.ToList();
+        public Rendering.IndexFormat indexFormat;
+
+        // Unityと同じく、16ビットのインデックス（既定）で65535を超える頂点はエラーにして受け取らない
+        public void SetVertices(List<Vector3> inVertices)
+        {
+            if (indexFormat == Rendering.IndexFormat.UInt16 && inVertices.Count > 65535) { Debug.Log("Mesh.vertices is too large: more than 65535 vertices need IndexFormat.UInt32"); return; }
+            vertexList = inVertices.ToList();
+        }
         public void SetNormals(List<Vector3> inNormals) => normalList = inNormals.ToList();
         public void SetUVs(int channel, List<Vector2> uvs) => uvList = uvs.ToList();
         public void SetTriangles(List<int> triangles, int submesh) => SetIndices(triangles, MeshTopology.Triangles, submesh);
@@ -220,4 +227,9 @@ namespace UnityEngine
 
         public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16, UInt32 }
 }

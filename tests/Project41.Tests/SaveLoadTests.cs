@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -113,5 +114,20 @@ public class SaveLoadTests : Scene
         Assert.Equal("セーブデータがありません", MessageText);
         Run("call Message OKButton");
         Assert.False(MessageShown);
+    }
+
+    [Fact]
+    public void ModelsAndItemsOfMoreThan65535CornersKeepAllTheirVerticesThroughASaveAndLoad()
+    {
+        string big = Model("big", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Red\n" + string.Concat(Enumerable.Repeat("f 1 2 3\n", 22000)), "newmtl Red\nKd 1 0 0\n");
+        Open(big);
+        AddItem(big);
+        Assert.Contains("MeshFilter: 66000 vertices", Run("show MeshObject"));
+        Assert.Contains("MeshFilter: 66000 vertices", Run("show Item0"));
+
+        SaveTo(0);
+        Run("set Save isOn false", "set Data0 isOn false", "set Load isOn true", "call Config SaveLoad", "set Data0 isOn true", "call Config SaveList", "call Message YesButton");
+        Assert.Contains("MeshFilter: 66000 vertices", Run("show MeshObject"));
+        Assert.Contains("MeshFilter: 66000 vertices", Run("show Item0"));
     }
 }

@@ -113,6 +113,7 @@ public class AdditionalItems : MonoBehaviour
         items[iNum].addObj.name = $"Item{iNum}";
         items[iNum].addObj.tag = "AddItem";
         items[iNum].mesh = new Mesh();
+        items[iNum].mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32; //面の角ごとに頂点を作るので、65535頂点を超える小物にも対応
         items[iNum].meshFilter = items[iNum].addObj.GetComponent<MeshFilter>();
         items[iNum].meshRenderer = items[iNum].addObj.GetComponent<MeshRenderer>();
         //mtlファイルパス作成
@@ -500,6 +501,7 @@ public class AdditionalItems : MonoBehaviour
     {
         addItem.addObj.tag = "AddItem";
         addItem.mesh = new Mesh();
+        addItem.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
         addItem.meshFilter = addItem.addObj.GetComponent<MeshFilter>();
         addItem.meshRenderer = addItem.addObj.GetComponent<MeshRenderer>();
         addItem.mesh.subMeshCount = addItem.subMap.Length;

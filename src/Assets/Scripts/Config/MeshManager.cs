@@ -51,6 +51,7 @@ public class MeshManager : MonoBehaviour
         objLines = new List<string>();
         mtlLines = new List<string>();
         mesh = new Mesh();
+        mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32; //面の角ごとに頂点を作るので、65535頂点を超えるモデルにも対応
         objVertex = new List<Vector3>();
         vertMap = new List<Vector3>();
         objNormal = new List<Vector3>();
