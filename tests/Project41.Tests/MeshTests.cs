@@ -69,4 +69,16 @@ public class MeshTests : Scene
         AddItem(Model("mixed", "v 0 0 0\nv 1 0 0\nv 1 1 0\nf 1 2 3\nusemtl Red\nf 1 2 3\n", "newmtl Red\nKd 1 0 0\n"));
         Assert.Contains("submesh 0: 3 indices Triangles\n    submesh 1: 3 indices Triangles", Run("show Item0"));
     }
+
+    [Fact]
+    public void AnMtlWithWindowsLineEndsStillFindsItsTexture()
+    {
+        string obj = Model("crlf", "v 0 0 0\r\nv 1 0 0\r\nv 1 1 0\r\nusemtl Picture\r\nf 1 2 3\r\n", "newmtl Picture\r\nmap_Kd pic.png\r\n");
+        Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(obj), "textures"));
+        using (Bitmap bitmap = new Bitmap(3, 2)) { bitmap.Save(Path.Combine(Path.GetDirectoryName(obj), "textures", "pic.png")); }
+        Open(obj);
+
+        Assert.False(MessageShown);
+        Assert.Contains("texture 3x2", Run("show MeshObject"));
+    }
 }

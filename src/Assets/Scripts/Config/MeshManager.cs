@@ -237,7 +237,7 @@ public class MeshManager : MonoBehaviour
     {
         //ファイルパスからデータを読み出し 最後に動かなくなるからクローズ
         StreamReader sr = new StreamReader(path);
-        string[] lineSplit = sr.ReadToEnd().Split('\n');
+        string[] lineSplit = sr.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.None); //Windowsの改行(CRLF)の\rを行に残さない
         sr.Close();
         return lineSplit;
     }
