@@ -63,11 +63,18 @@ public class MeshTests : Scene
     [Fact]
     public void FacesBeforeAnyUsemtlGetASubmeshOfTheirOwn()
     {
-        Open(Model("plain", "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nf 1 2 3 4\n", null));
-        Assert.Contains("MeshFilter: 4 vertices\n    submesh 0: 6 indices Triangles", Run("show MeshObject"));
+        const string grey = "material 0: shader Universal Render Pipeline/Simple Lit, texture 2x2 first pixel (128, 128, 128, 255)";
+        Open(Model("plain", "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nf 1 2 3 4\n", "newmtl Red\nKd 1 0 0\n"));
+        string mesh = Run("show MeshObject");
+        Assert.Contains("MeshFilter: 4 vertices\n    submesh 0: 6 indices Triangles", mesh);
+        Assert.Contains(grey, mesh);
 
         AddItem(Model("mixed", "v 0 0 0\nv 1 0 0\nv 1 1 0\nf 1 2 3\nusemtl Red\nf 1 2 3\n", "newmtl Red\nKd 1 0 0\n"));
-        Assert.Contains("submesh 0: 3 indices Triangles\n    submesh 1: 3 indices Triangles", Run("show Item0"));
+        string item = Run("show Item0");
+        Assert.Contains("submesh 0: 3 indices Triangles\n    submesh 1: 3 indices Triangles", item);
+        Assert.Contains(grey, item);
+        Run("key LeftShift W", "set ItemGanma isOn false", "call AddItemConfig ItemGanmaToggle", "call Message YesButton");
+        Assert.False(MessageShown);
     }
 
     [Fact]

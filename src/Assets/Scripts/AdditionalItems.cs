@@ -312,8 +312,8 @@ public class AdditionalItems : MonoBehaviour
         string ifKd = "Kd";
         string ifMapKd = "map_Kd";
         items[iNum].subMap[items[iNum].subNumber].tex = new Texture2D(2, 2);
-        //mtlファイルが作成されていない場合白描画
-        if (mtlArray.Length == 0 || mtlArray[0] == string.Empty)
+        //mtlファイルが作成されていない場合（usemtlのない面も）白描画
+        if (mtlArray.Length == 0 || mtlArray[0] == string.Empty || param == string.Empty)
         {
             items[iNum].meshRenderer.materials[items[iNum].subNumber].shader = Shader.Find("Universal Render Pipeline/Simple Lit"); //照明つき
             items[iNum].subMap[items[iNum].subNumber].colors = new Color32[4];

@@ -251,8 +251,8 @@ public class MeshManager : MonoBehaviour
 
         subMap[subNumber].tex = new Texture2D(2, 2);
 
-        //.mtlファイルにnewmtl以降の記述がなかった場合グレー(128,128,128)で出す
-        if (line.Length == 0 || line[0] == string.Empty)
+        //.mtlファイルにnewmtl以降の記述がなかった場合（usemtlのない面も）グレー(128,128,128)で出す
+        if (line.Length == 0 || line[0] == string.Empty || param == string.Empty)
         {
             meshRenderer.materials[subNumber].shader = Shader.Find("Universal Render Pipeline/Simple Lit");
             subMap[subNumber].colors = new Color32[4];
