@@ -133,8 +133,8 @@ public class AdditionalItems : MonoBehaviour
             if (!GameObject.Find("MessagePanel").GetComponent<Image>().enabled)
             {
                 string filemei = Path.GetFileNameWithoutExtension(mtlpath);
-                string mas = $"{filemei}.objと同階層に\r\n{filemei}.mtlファイルがありません";
-                Message.Instance.ShowDialogMessage(mas);
+                string mes = $"{filemei}.objと同階層に\r\n{filemei}.mtlファイルがありません";
+                Message.Instance.ShowDialogMessage(mes);
                 Message.Instance.OKButtonDisplay();
             }
         }
@@ -237,13 +237,13 @@ public class AdditionalItems : MonoBehaviour
                 for (int v = 1; v < objSplit.Length; v++) //四角以上のf行に対応
                 {
                     string[] faceSplit = objSplit[v].Split("/"); //頂点情報・UV情報・法線情報でスラッシュで区切られているので
-                    int parts = int.Parse(faceSplit[0]) - 1;
-                    items[iNum].vertMap.Add(items[iNum].objVertex[parts]); //objファイルから使う頂点の情報を当てはめて追加
+                    int targetVert = int.Parse(faceSplit[0]) - 1;
+                    items[iNum].vertMap.Add(items[iNum].objVertex[targetVert]); //objファイルから使う頂点の情報を当てはめて追加
                     lineIndices.Add(items[iNum].vertMap.Count - 1);
                     if (faceSplit.Length > 2)
                     {
-                        int face = int.Parse(faceSplit[2]) - 1;
-                        items[iNum].normalMap.Add(items[iNum].objNormal[face]); //objファイルから使う法線の情報を当てはめて追加
+                        int targetNormal = int.Parse(faceSplit[2]) - 1;
+                        items[iNum].normalMap.Add(items[iNum].objNormal[targetNormal]); //objファイルから使う法線の情報を当てはめて追加
                     }
                     if (faceSplit.Length > 1)
                     {
@@ -354,8 +354,8 @@ public class AdditionalItems : MonoBehaviour
                     else if (values[0] == ifMapKd)
                     {
                         string[] valueSplit = values[values.Length - 1].Split(new char[] { '\\', '/' }); //階層に分かれたテクスチャへのフルパスを区切りで割り当て
-                        string texPass = valueSplit[valueSplit.Length - 1]; //テクスチャの名前のみをとる
-                        string texPath = items[iNum].texFolder + "\\" + texPass; //textureフォルダから参照したテクスチャへのパスがほしいので、textureフォルダへのパスと結合
+                        string fileName = valueSplit[valueSplit.Length - 1]; //テクスチャの名前のみをとる
+                        string texPath = items[iNum].texFolder + "\\" + fileName; //textureフォルダから参照したテクスチャへのパスがほしいので、textureフォルダへのパスと結合
                         try
                         {//書式読込み
                             items[iNum].subMap[items[iNum].subNumber].texByte = MeshManager.Instance.TexBinaryRead(texPath); //参照するフォルダがない、もしくはフォルダ内にファイルがない場合、灰色描画
@@ -365,8 +365,8 @@ public class AdditionalItems : MonoBehaviour
                             Debug.Log(ex.Message);
                             if (!GameObject.Find("MessagePanel").GetComponent<Image>().enabled) //テクスチャ読込みの時点でエラーが発生した場合
                             {
-                                string mas = $"{texPath}\r\nがありません";
-                                Message.Instance.ShowDialogMessage(mas);
+                                string mes = $"{texPath}\r\nがありません";
+                                Message.Instance.ShowDialogMessage(mes);
                                 Message.Instance.OKButtonDisplay();
                             }
                             if ((items[iNum].subMap[items[iNum].subNumber].colors == null) || (items[iNum].subMap[items[iNum].subNumber].colors.Length != 4))
@@ -445,26 +445,26 @@ public class AdditionalItems : MonoBehaviour
                     Vector3 v2 = items[iNum].vertMap[lineIndices[j]] - items[iNum].vertMap[lineIndices[next1]]; //頂点j-1番目から頂点j番目に伸びるベクトル
                     Vector3 v3 = items[iNum].vertMap[lineIndices[j]] - items[iNum].vertMap[lineIndices[before1]]; //頂点j+1番目から頂点j番目に伸びるベクトル
                     Vector3 v4 = items[iNum].vertMap[lineIndices[before2]] - items[iNum].vertMap[lineIndices[before1]]; //頂点j+1番目から頂点j+2番目に伸びるベクトル
-                    float rad1 = Vector3.Angle(v1, v2); //v1とv2の成す角
-                    float rad2 = Vector3.Angle(v2, v3); //v2とv3の成す角
-                    float rad3 = Vector3.Angle(v3, v4); //v3とv4の成す角
+                    float angle1 = Vector3.Angle(v1, v2); //v1とv2の成す角
+                    float angle2 = Vector3.Angle(v2, v3); //v2とv3の成す角
+                    float angle3 = Vector3.Angle(v3, v4); //v3とv4の成す角
                     //小さくなるベクトル同士で三角形を作り、次の三角形の１辺を作る。ベクトルが重複する場合を省いて角度を決める
-                    if (rad1 < 179) //v1とv2が重なる場合を省く
+                    if (angle1 < 179) //v1とv2が重なる場合を省く
                     {
-                        items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //rad1(v1,v2)が最も小さい時
+                        items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //angle1(v1,v2)が最も小さい時
                         items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next1]);
                         items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[j]);
-                        if (rad2 < 179) //v2とv3が重なる場合を省く
+                        if (angle2 < 179) //v2とv3が重なる場合を省く
                         {
-                            if (rad3 < 179) //v3とv4が重なる場合を省く
+                            if (angle3 < 179) //v3とv4が重なる場合を省く
                             {
-                                lineIndices.RemoveAt(next1); //rad1(v1,v2)が最も小さいので次の三角形はv1とv3で作るrad2(v2,v3)
+                                lineIndices.RemoveAt(next1); //angle1(v1,v2)が最も小さいので次の三角形はv1とv3で作るangle2(v2,v3)
                                 i = lineIndices.Count - 1; //三角形を作るごとに最終頂点を補正
                                 break;
                             }
-                            else //v3とv4が重ならない場合（rad3(v3,v4)が成立する場合）, 多重判定を省く（上でv1とv2を判定したので、下v3とv4を判定する必要はない）
+                            else //v3とv4が重ならない場合（angle3(v3,v4)が成立する場合）, 多重判定を省く（上でv1とv2を判定したので、下v3とv4を判定する必要はない）
                             {
-                                lineIndices.RemoveAt(j); //rad1(v1,v2)が最も小さいので次の三角形はv1v2をひとまとめにしてv1(v2)とv3v4で作るrad3(v3,v4)
+                                lineIndices.RemoveAt(j); //angle1(v1,v2)が最も小さいので次の三角形はv1v2をひとまとめにしてv1(v2)とv3v4で作るangle3(v3,v4)
                                 i = lineIndices.Count - 1;
                                 break;
                             }
@@ -472,10 +472,10 @@ public class AdditionalItems : MonoBehaviour
                         else //v2とv3が重なる場合
                         {
                             Vector3 v5 = items[iNum].vertMap[lineIndices[next2]] - items[iNum].vertMap[lineIndices[j]]; //頂点j番目から頂点j-2番目に伸びるベクトル
-                            lineIndices.RemoveAt(next1); //rad1(v1,v2)が最も小さいので次の三角形はv1とv3で作るrad2(v1v2,v3)
-                            if ((rad3 > 179) && (Vector3.Angle(v5, v3) < 179)) //  (v3とv4が重なり結果v3*とv4が重ならない場合（rad3が成立する場合）)であり、
+                            lineIndices.RemoveAt(next1); //angle1(v1,v2)が最も小さいので次の三角形はv1とv3で作るangle2(v1v2,v3)
+                            if ((angle3 > 179) && (Vector3.Angle(v5, v3) < 179)) //  (v3とv4が重なり結果v3*とv4が重ならない場合（angle3が成立する場合）)であり、
                             {
-                                items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //v2のみを判定しrad2が成立した頂点v3と
+                                items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //v2のみを判定しangle2が成立した頂点v3と
                                 items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[j]); //v4b(v2)も入れた三角形を描写
                                 items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[before1]);
                                 lineIndices.RemoveAt(next1); //上で描写した三角形を作るには不要な重なった頂点を除去
