@@ -119,7 +119,6 @@ public class AdditionalItems : MonoBehaviour
         //mtlファイルパス作成
         string mtlpath = Path.ChangeExtension(objpath, ".mtl");
         //objファイル
-        items[iNum].objLines = new List<string>();
         items[iNum].objLines = MeshManager.Instance.FileRead(objpath);
         try
         {

@@ -281,13 +281,12 @@ public class MeshManager : MonoBehaviour
                         if (s[0] == Kd)
                         {
                             subMap[subNumber].colors = new Color32[4];
-                            double r = 0, g = 0, b = 0;
-                            r = double.Parse(s[1]);
-                            g = double.Parse(s[2]);
-                            b = double.Parse(s[3]);
-                            float r1 = (float)Math.Pow(r, (double)1 / 2.2);
-                            float g1 = (float)Math.Pow(g, (double)1 / 2.2);
-                            float b1 = (float)Math.Pow(b, (double)1 / 2.2);
+                            double r = double.Parse(s[1]);
+                            double g = double.Parse(s[2]);
+                            double b = double.Parse(s[3]);
+                            float r1 = (float)Math.Pow(r, 1 / 2.2);
+                            float g1 = (float)Math.Pow(g, 1 / 2.2);
+                            float b1 = (float)Math.Pow(b, 1 / 2.2);
 
                             for (int i = 0; i < 4; i++)
                             {

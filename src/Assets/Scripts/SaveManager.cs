@@ -241,13 +241,11 @@ public class SaveManager : MonoBehaviour
 
         GameObject.Find("MeshParent").GetComponent<Transform>().position = data.objPosition;
         Config.Instance.objAngle = data.objAngle;
-        Quaternion quater1 = Quaternion.Euler(data.objAngle);
-        GameObject.Find("MeshParent").GetComponent<Transform>().localRotation = quater1;
+        GameObject.Find("MeshParent").GetComponent<Transform>().localRotation = Quaternion.Euler(data.objAngle);
         GameObject.Find("MeshParent").GetComponent<Transform>().localScale = data.objScale;
         GameObject.Find("GroundParent").GetComponent<Transform>().position = data.groundPosition;
         Config.Instance.groAngle = data.groundAngle;
-        Quaternion quater2 = Quaternion.Euler(data.groundAngle);
-        GameObject.Find("GroundParent").GetComponent<Transform>().localRotation = quater2;
+        GameObject.Find("GroundParent").GetComponent<Transform>().localRotation = Quaternion.Euler(data.groundAngle);
         GameObject.Find("GroundParent").GetComponent<Transform>().localScale = data.groundScale;
 
         Config.Instance.ganmaToggle.SetIsOnWithoutNotify(data.ganmaFlag);
@@ -313,8 +311,7 @@ public class SaveManager : MonoBehaviour
 
                 GameObject.Find(string.Format("Item{0}P", i)).GetComponent<Transform>().position = data.items[i].itemPosition;
                 addItem.items[i].itemAngle = data.items[i].itemAngle;
-                Quaternion quater3 = Quaternion.Euler(data.items[i].itemAngle);
-                GameObject.Find(string.Format("Item{0}P", i)).GetComponent<Transform>().localRotation = quater3;
+                GameObject.Find(string.Format("Item{0}P", i)).GetComponent<Transform>().localRotation = Quaternion.Euler(data.items[i].itemAngle);
                 GameObject.Find(string.Format("Item{0}P", i)).GetComponent<Transform>().localScale = data.items[i].itemScale;
             }
         }
