@@ -82,7 +82,7 @@ public class AddItemConfig : MonoBehaviour
         triangleFlag = true;
     }
 
-    //読み込んだ設定オブジェクトのウィンドウを表示(InputManager.csから呼び出し)
+    //読み込んだ設定オブジェクトのウィンドウを表示(CameraView.csから呼び出し)
 
     public void ShowItemConfig()
     {
@@ -155,7 +155,7 @@ public class AddItemConfig : MonoBehaviour
             Instance.dropdown.AddOptions(Instance.itemList);
             Instance.noItem.enabled = true;
 
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < Instance.itemField.Length; i++)
             {
                 Instance.itemField[i].text = string.Empty;
                 Instance.itemText[i].text = string.Empty;

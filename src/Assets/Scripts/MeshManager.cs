@@ -72,7 +72,7 @@ public class MeshManager : MonoBehaviour
 
     public void MeshCreate(string objpath)
     {
-        //ディレクトリ内の.matファイルを含め、全行取得
+        //ディレクトリ内の.mtlファイルを含め、全行取得
         string mtlpath = System.IO.Path.ChangeExtension(objpath, ".mtl");
         objLines = FileRead(objpath);
 
