@@ -33,6 +33,22 @@ public class MeshTests : Scene
     }
 
     [Fact]
+    public void StraightCornersAreCutWithoutACrashOrAHangInTheModelAndItsItems()
+    {
+        // 一辺に2点のある長方形と、どの角も179度以上の400角形
+        string disc = string.Concat(Enumerable.Range(0, 400).Select(i => $"v {100 * System.Math.Cos(i * System.Math.PI / 200):0.####} {100 * System.Math.Sin(i * System.Math.PI / 200):0.####} 0\n"));
+        string obj = Model("straight", "v 2 0 0\nv 3 0 0\nv 3 2 0\nv 0 2 0\nv 0 0 0\nv 1 0 0\n" + disc + "usemtl Edge\nf 1 2 3 4 5 6\nusemtl Disc\nf " +
+            string.Join(" ", Enumerable.Range(7, 400)) + "\n", "newmtl Edge\nKd 1 1 1\nnewmtl Disc\nKd 1 1 1\n");
+        Assert.True(System.Threading.Tasks.Task.Run(() => { Open(obj); AddItem(obj); }).Wait(10000));
+
+        AdditionalItems item = Get<AdditionalItems>("AddItems").items[0];
+        Assert.Equal(6, Area(MeshManager.Instance.vertMap, MeshManager.Instance.subMap[0].indices), 4);
+        Assert.Equal(6, Area(item.vertMap, item.subMap[0].indices), 4);
+        Assert.Equal(31414.6, Area(MeshManager.Instance.vertMap, MeshManager.Instance.subMap[1].indices), 0);
+        Assert.Equal(31414.6, Area(item.vertMap, item.subMap[1].indices), 0);
+    }
+
+    [Fact]
     public void KdColoursAreGammaCorrectedAndMapKdTexturesReadFromTheTexturesFolder()
     {
         string obj = Model("tex", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Colour\nf 1 2 3\nusemtl Picture\nf 1 2 3\n",

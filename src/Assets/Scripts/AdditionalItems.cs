@@ -448,7 +448,7 @@ public class AdditionalItems : MonoBehaviour
                     float angle2 = Vector3.Angle(v2, v3); //v2とv3の成す角
                     float angle3 = Vector3.Angle(v3, v4); //v3とv4の成す角
                     //小さくなるベクトル同士で三角形を作り、次の三角形の１辺を作る。ベクトルが重複する場合を省いて角度を決める
-                    if (angle1 < 179) //v1とv2が重なる場合を省く
+                    if (angle1 < 179 || j == 0) //v1とv2が重なる場合を省く（どの角も179度以上なら最後の角で切る）
                     {
                         items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //angle1(v1,v2)が最も小さい時
                         items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next1]);
@@ -471,14 +471,15 @@ public class AdditionalItems : MonoBehaviour
                         else //v2とv3が重なる場合
                         {
                             Vector3 v5 = items[iNum].vertMap[lineIndices[next2]] - items[iNum].vertMap[lineIndices[j]]; //頂点j番目から頂点j-2番目に伸びるベクトル
-                            lineIndices.RemoveAt(next1); //angle1(v1,v2)が最も小さいので次の三角形はv1とv3で作るangle2(v1v2,v3)
-                            if ((angle3 > 179) && (Vector3.Angle(v5, v3) < 179)) //  (v3とv4が重なり結果v3*とv4が重ならない場合（angle3が成立する場合）)であり、
+                            int removed = lineIndices[next1]; //angle1(v1,v2)が最も小さいので次の三角形はv1とv3で作るangle2(v1v2,v3)（番号がずれるので値で消す）
+                            if ((lineIndices.Count > 4) && (angle3 > 179) && (Vector3.Angle(v5, v3) < 179)) //4頂点より多く（2つ消しても三角形が残る）、(v3とv4が重なり結果v3*とv4が重ならない場合（angle3が成立する場合）)であり、
                             {
                                 items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[next2]); //v2のみを判定しangle2が成立した頂点v3と
                                 items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[j]); //v4b(v2)も入れた三角形を描写
                                 items[iNum].subMap[items[iNum].subNumber].indices.Add(lineIndices[before1]);
-                                lineIndices.RemoveAt(next1); //上で描写した三角形を作るには不要な重なった頂点を除去
+                                lineIndices.RemoveAt(j); //上で描写した三角形を作るには不要な重なった頂点を除去
                             }
+                            lineIndices.Remove(removed);
                             i = lineIndices.Count - 1;
                             break;
                         }

@@ -403,7 +403,7 @@ public class MeshManager : MonoBehaviour
                     float kaku3 = Vector3.Angle(CD, ED);
                     //角度計算ここまで
 
-                    if (kaku1 < 179)
+                    if (kaku1 < 179 || n == 0) //どの角も179度以上（頂点の多い円など）なら最後の角で切る
                     {
                         subMap[subNumber].indices.Add(lineIndices[prepreN]);
                         subMap[subNumber].indices.Add(lineIndices[preN]);
@@ -428,14 +428,15 @@ public class MeshManager : MonoBehaviour
                         }
                     else
                         {
-                            lineIndices.RemoveAt(preN);
-                            if (kaku3 > 179 && Vector3.Angle(A - C, ED) < 179)
+                            int b = lineIndices[preN]; //B点は番号がずれるので値で消す
+                            if (lineIndices.Count > 4 && kaku3 > 179 && Vector3.Angle(A - C, ED) < 179) //4頂点なら2つ消すと三角形が残らない
                             {
                                 subMap[subNumber].indices.Add(lineIndices[prepreN]);
                                 subMap[subNumber].indices.Add(lineIndices[n]);
                                 subMap[subNumber].indices.Add(lineIndices[postN]);
-                                lineIndices.RemoveAt(preN);
+                                lineIndices.RemoveAt(n);
                             }
+                            lineIndices.Remove(b);
                         }
                         o = lineIndices.Count - 1;
                         break;
