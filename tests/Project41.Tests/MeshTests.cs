@@ -68,6 +68,18 @@ public class MeshTests : Scene
     }
 
     [Fact]
+    public void AMaterialOnTheMtlsLastLineComesOutGreyInTheModelAndItsItems()
+    {
+        string obj = Model("last", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Red\nf 1 2 3\nusemtl Empty\nf 1 2 3\n", "newmtl Red\nKd 1 0 0\nnewmtl Empty");
+        Open(obj);
+        AddItem(obj);
+
+        const string grey = "material 1: shader Universal Render Pipeline/Unlit, texture 2x2 first pixel (128, 128, 128, 255)";
+        Assert.Contains(grey, Run("show MeshObject"));
+        Assert.Contains(grey, Run("show Item0"));
+    }
+
+    [Fact]
     public void AMissingTextureGivesAMessageAndGrey()
     {
         Open(Model("lost", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Picture\nf 1 2 3\n", "newmtl Picture\nmap_Kd lost.png\n"));

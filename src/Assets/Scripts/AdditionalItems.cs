@@ -331,7 +331,7 @@ public class AdditionalItems : MonoBehaviour
                 items[iNum].meshRenderer.materials[items[iNum].subNumber].shader = Shader.Find("Universal Render Pipeline/Unlit"); //照明なし
                 int j = Array.IndexOf(mtlArray, item);
                 j++;
-                while (!(mtlArray[j].StartsWith(ifNewMtl)))
+                while (j < mtlArray.Length && !(mtlArray[j].StartsWith(ifNewMtl))) //newmtlがファイルの最終行なら中身なし
                 {
                     string[] values = mtlArray[j].Split(' ');
                     if (values[0] == ifKd)

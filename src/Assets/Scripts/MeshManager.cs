@@ -274,7 +274,7 @@ public class MeshManager : MonoBehaviour
                     int colID = Array.IndexOf(line, col);
                     colID += 1;
 
-                    while (!line[colID].StartsWith(newmtl))
+                    while (colID < line.Length && !line[colID].StartsWith(newmtl)) //newmtlがファイルの最終行なら中身なし
                     {
                         string[] s = line[colID].Split(' ');
 
