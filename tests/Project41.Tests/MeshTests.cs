@@ -80,6 +80,25 @@ public class MeshTests : Scene
     }
 
     [Fact]
+    public void NumbersWithADecimalPointAreReadAsSuchWhereTheSystemWritesADecimalComma()
+    {
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            string obj = Model("decimal", "v -0.5 0 0\nv 0.5 0 0\nv 0.5 1.5 0\nusemtl Grey\nf 1 2 3\n", "newmtl Grey\nKd 0.5 0.5 0.5\n");
+            Open(obj);
+            AddItem(obj);
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+        Assert.Equal(1.5f, MeshManager.Instance.MaxY);
+        Assert.Equal(1.5f, Get<AdditionalItems>("AddItems").items[0].MaxY);
+        Assert.Contains("texture 2x2 first pixel (186, 186, 186, 255)", Run("show MeshObject"));
+        Assert.Contains("texture 2x2 first pixel (186, 186, 186, 255)", Run("show Item0"));
+    }
+
+    [Fact]
     public void AMissingTextureGivesAMessageAndGrey()
     {
         Open(Model("lost", "v 0 0 0\nv 1 0 0\nv 1 1 0\nusemtl Picture\nf 1 2 3\n", "newmtl Picture\nmap_Kd lost.png\n"));

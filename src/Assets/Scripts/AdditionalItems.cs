@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using UnityEngine.UI;
 using System;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// 小物をOBJファイル→Mesh形式に変換して読込み、作成するクラス
@@ -164,9 +165,9 @@ public class AdditionalItems : MonoBehaviour
             string[] objSplit = item.Split(' ');
             if (objSplit[0] == "v") //ファイルの上置が「v」
             {
-                var x = double.Parse(objSplit[1]);
-                var y = double.Parse(objSplit[2]);
-                var z = double.Parse(objSplit[3]);
+                var x = double.Parse(objSplit[1], CultureInfo.InvariantCulture);
+                var y = double.Parse(objSplit[2], CultureInfo.InvariantCulture);
+                var z = double.Parse(objSplit[3], CultureInfo.InvariantCulture);
                 var sxfloat = (float)Math.Round(x, 4, MidpointRounding.AwayFromZero);
                 var syfloat = (float)Math.Round(y, 4, MidpointRounding.AwayFromZero);
                 var szfloat = (float)Math.Round(z, 4, MidpointRounding.AwayFromZero);
@@ -199,9 +200,9 @@ public class AdditionalItems : MonoBehaviour
             }
             else if (objSplit[0] == "vn") //ファイルの上置が「vn」
             {
-                var nx = double.Parse(objSplit[1]);
-                var ny = double.Parse(objSplit[2]);
-                var nz = double.Parse(objSplit[3]);
+                var nx = double.Parse(objSplit[1], CultureInfo.InvariantCulture);
+                var ny = double.Parse(objSplit[2], CultureInfo.InvariantCulture);
+                var nz = double.Parse(objSplit[3], CultureInfo.InvariantCulture);
                 var nxfloat = (float)Math.Round(nx, 4, MidpointRounding.AwayFromZero);
                 var nyfloat = (float)Math.Round(ny, 4, MidpointRounding.AwayFromZero);
                 var nzfloat = (float)Math.Round(nz, 4, MidpointRounding.AwayFromZero);
@@ -209,8 +210,8 @@ public class AdditionalItems : MonoBehaviour
             }
             else if (objSplit[0] == "vt") //ファイルの上置が「vt」
             {
-                var uvx = double.Parse(objSplit[1]);
-                var uvy = double.Parse(objSplit[2]);
+                var uvx = double.Parse(objSplit[1], CultureInfo.InvariantCulture);
+                var uvy = double.Parse(objSplit[2], CultureInfo.InvariantCulture);
                 var uvxfloat = (float)Math.Round(uvx, 4, MidpointRounding.AwayFromZero);
                 var uvyfloat = (float)Math.Round(uvy, 4, MidpointRounding.AwayFromZero);
                 items[iNum].objUv.Add(new Vector2(uvxfloat, uvyfloat)); //objファイルにあるUV情報を追加
@@ -337,9 +338,9 @@ public class AdditionalItems : MonoBehaviour
                     if (values[0] == ifKd)
                     {
                         items[iNum].subMap[items[iNum].subNumber].colors = new Color32[4];
-                        var r = double.Parse(values[1]);
-                        var g = double.Parse(values[2]);
-                        var b = double.Parse(values[3]);
+                        var r = double.Parse(values[1], CultureInfo.InvariantCulture);
+                        var g = double.Parse(values[2], CultureInfo.InvariantCulture);
+                        var b = double.Parse(values[3], CultureInfo.InvariantCulture);
                         float rfloat = (float)(Math.Pow(r, 1.0 / 2.2)); //なぜか小数点を丸めるとうまく出力できない
                         float gfloat = (float)(Math.Pow(g, 1.0 / 2.2));
                         float bfloat = (float)(Math.Pow(b, 1.0 / 2.2));

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System.Windows.Forms;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 public class MeshManager : MonoBehaviour
 {
@@ -114,9 +115,9 @@ public class MeshManager : MonoBehaviour
             if (line[0] == "v")
             {
                 //UnityEngineの座標に変換して格納
-                double x = Double.Parse(line[1]);
-                double y = Double.Parse(line[2]);
-                double z = Double.Parse(line[3]);
+                double x = Double.Parse(line[1], CultureInfo.InvariantCulture);
+                double y = Double.Parse(line[2], CultureInfo.InvariantCulture);
+                double z = Double.Parse(line[3], CultureInfo.InvariantCulture);
                 float x1 = (float)Math.Round(x, 4, MidpointRounding.AwayFromZero);
                 float y1 = (float)Math.Round(y, 4, MidpointRounding.AwayFromZero);
                 float z1 = (float)Math.Round(z, 4, MidpointRounding.AwayFromZero);
@@ -130,9 +131,9 @@ public class MeshManager : MonoBehaviour
             }
             else if (line[0] == "vn")
             {
-                double x = Double.Parse(line[1]);
-                double y = Double.Parse(line[2]);
-                double z = Double.Parse(line[3]);
+                double x = Double.Parse(line[1], CultureInfo.InvariantCulture);
+                double y = Double.Parse(line[2], CultureInfo.InvariantCulture);
+                double z = Double.Parse(line[3], CultureInfo.InvariantCulture);
                 float x1 = (float)Math.Round(x, 4, MidpointRounding.AwayFromZero);
                 float y1 = (float)Math.Round(y, 4, MidpointRounding.AwayFromZero);
                 float z1 = (float)Math.Round(z, 4, MidpointRounding.AwayFromZero);
@@ -140,8 +141,8 @@ public class MeshManager : MonoBehaviour
             }
             else if (line[0] == "vt")
             {
-                double x = Double.Parse(line[1]);
-                double y = Double.Parse(line[2]);
+                double x = Double.Parse(line[1], CultureInfo.InvariantCulture);
+                double y = Double.Parse(line[2], CultureInfo.InvariantCulture);
                 float x1 = (float)Math.Round(x, 4, MidpointRounding.AwayFromZero);
                 float y1 = (float)Math.Round(y, 4, MidpointRounding.AwayFromZero);
                 objUv.Add(new Vector2(x1, y1));
@@ -281,9 +282,9 @@ public class MeshManager : MonoBehaviour
                         if (s[0] == Kd)
                         {
                             subMap[subNumber].colors = new Color32[4];
-                            double r = double.Parse(s[1]);
-                            double g = double.Parse(s[2]);
-                            double b = double.Parse(s[3]);
+                            double r = double.Parse(s[1], CultureInfo.InvariantCulture);
+                            double g = double.Parse(s[2], CultureInfo.InvariantCulture);
+                            double b = double.Parse(s[3], CultureInfo.InvariantCulture);
                             float r1 = (float)Math.Pow(r, 1 / 2.2);
                             float g1 = (float)Math.Pow(g, 1 / 2.2);
                             float b1 = (float)Math.Pow(b, 1 / 2.2);
