@@ -63,6 +63,11 @@ public class ItemTests : Scene
         Assert.Equal(45, parent.localEulerAngles.y, 3);
         Assert.Equal(2, parent.localScale.z);
         Assert.Equal(3, GameObject.Find("Item0P").transform.position.x);
+
+        Run("set ItemXPos text", "call AddItemConfig XPosition", "call Message OKButton", "set ItemYAng text 4.5", "call AddItemConfig YAngle");
+        Assert.Equal("数値の取得に失敗しました", MessageText);
+        Assert.Equal(8, parent.position.x);
+        Assert.Equal(45, parent.localEulerAngles.y, 3);
     }
 
     [Fact]

@@ -28,6 +28,9 @@ public class SettingsTests : Scene
 
         Run("set XShine text 20", "call Config XShine", "set YShine text 60", "call Config YShine");
         Assert.Equal(Quaternion.Euler(20, 60, 0).ToString(), CameraView.directionalLight.transform.localRotation.ToString());
+        Run("set XShine text abc", "call Config XShine");
+        Assert.Equal("数値の取得に失敗しました", MessageText);
+        Assert.Equal(20, Config.Instance.shineAngle.x);
     }
 
     [Fact]
@@ -47,6 +50,13 @@ public class SettingsTests : Scene
 
         Run("call Config ReverseSetting");
         Assert.Equal(2, parent.localScale.x);
+
+        Run("set XAngle text 12.5", "call Config XAngle");
+        Assert.Equal("数値の取得に失敗しました", MessageText);
+        Run("call Message OKButton", "set YPosition text", "call Config YPosition");
+        Assert.True(MessageShown);
+        Assert.Equal(15, parent.localEulerAngles.x, 3);
+        Assert.Equal(3, parent.position.y);
     }
 
     [Fact]

@@ -308,28 +308,28 @@ public class AddItemConfig : MonoBehaviour
     public void XPosition()
     {
         Vector3 pos = Instance.curObj.GetComponent<Transform>().position;
-        pos.x = float.Parse(Instance.itemField[0].text);
+        if (!float.TryParse(Instance.itemField[0].text, out pos.x)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().position = pos;
     }
     //Y座標
     public void YPosition()
     {
         Vector3 pos = Instance.curObj.GetComponent<Transform>().position;
-        pos.y = float.Parse(Instance.itemField[1].text);
+        if (!float.TryParse(Instance.itemField[1].text, out pos.y)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().position = pos;
     }
     //Z座標
     public void ZPosition()
     {
         Vector3 pos = Instance.curObj.GetComponent<Transform>().position;
-        pos.z = float.Parse(Instance.itemField[2].text);
+        if (!float.TryParse(Instance.itemField[2].text, out pos.z)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().position = pos;
     }
     //X回転
     public void XAngle()
     {
         Vector3 iAngle = addItem.items[Instance.dropdown.value].itemAngle;
-        int iAng = int.Parse(Instance.itemField[3].text);
+        if (!int.TryParse(Instance.itemField[3].text, out int iAng)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localRotation = Quaternion.Euler(iAng, iAngle.y, iAngle.z);
         addItem.items[Instance.dropdown.value].itemAngle.x = iAng;
     }
@@ -338,7 +338,7 @@ public class AddItemConfig : MonoBehaviour
     public void YAngle()
     {
         Vector3 iAngle = addItem.items[Instance.dropdown.value].itemAngle;
-        int iAng = int.Parse(Instance.itemField[4].text);
+        if (!int.TryParse(Instance.itemField[4].text, out int iAng)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localRotation = Quaternion.Euler(iAngle.x, iAng, iAngle.z);
         addItem.items[Instance.dropdown.value].itemAngle.y = iAng;
     }
@@ -346,7 +346,7 @@ public class AddItemConfig : MonoBehaviour
     public void ZAngle()
     {
         Vector3 iAngle = addItem.items[Instance.dropdown.value].itemAngle;
-        int iAng = int.Parse(Instance.itemField[5].text);
+        if (!int.TryParse(Instance.itemField[5].text, out int iAng)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localRotation = Quaternion.Euler(iAngle.x, iAngle.y, iAng);
         addItem.items[Instance.dropdown.value].itemAngle.z = iAng;
     }
@@ -355,21 +355,21 @@ public class AddItemConfig : MonoBehaviour
     public void XScale()
     {
         Vector3 scl = Instance.curObj.GetComponent<Transform>().localScale;
-        scl.x = float.Parse(Instance.itemField[6].text);
+        if (!float.TryParse(Instance.itemField[6].text, out scl.x)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localScale = scl;
     }
     //y拡大
     public void YScale()
     {
         Vector3 scl = Instance.curObj.GetComponent<Transform>().localScale;
-        scl.y = float.Parse(Instance.itemField[7].text);
+        if (!float.TryParse(Instance.itemField[7].text, out scl.y)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localScale = scl;
     }
     //z拡大
     public void ZScale()
     {
         Vector3 scl = Instance.curObj.GetComponent<Transform>().localScale;
-        scl.z = float.Parse(Instance.itemField[8].text);
+        if (!float.TryParse(Instance.itemField[8].text, out scl.z)) { Config.Instance.NumberError(); return; }
         Instance.curObj.GetComponent<Transform>().localScale = scl;
     }
 

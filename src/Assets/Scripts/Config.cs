@@ -212,6 +212,14 @@ public class Config : MonoBehaviour
     }
 
 
+    //入力欄の値が数値でない時
+    public void NumberError()
+    {
+        string dialogMsg = "数値の取得に失敗しました";
+        Message.Instance.ShowDialogMessage(dialogMsg);
+        Message.Instance.OKButtonDisplay();
+    }
+
     public void DirectionalLightPresetData()
     {
         Config.Instance.lightField[0].text = Math.Round(Config.Instance.shineAngle.x).ToString();
@@ -222,14 +230,14 @@ public class Config : MonoBehaviour
 
     public void XShine()
     {
-        int inf = int.Parse(Config.Instance.lightField[0].text);
+        if (!int.TryParse(Config.Instance.lightField[0].text, out int inf)) { NumberError(); return; }
         CameraView.directionalLight.gameObject.transform.localRotation = Quaternion.Euler(inf, Config.Instance.shineAngle.y, Config.Instance.shineAngle.z);
         Config.Instance.shineAngle.x = inf;
     }
 
     public void YShine()
     {
-        int inf = int.Parse(Config.Instance.lightField[1].text);
+        if (!int.TryParse(Config.Instance.lightField[1].text, out int inf)) { NumberError(); return; }
         CameraView.directionalLight.gameObject.transform.localRotation = Quaternion.Euler(Config.Instance.shineAngle.x, inf, Config.Instance.shineAngle.z);
         Config.Instance.shineAngle.y = inf;
     }
@@ -319,13 +327,13 @@ public class Config : MonoBehaviour
         if(conMenuTog[3].isOn)
         {
             Vector3 inf = MeshManager.Instance.meshParent.transform.position;
-            inf.x = float.Parse(Config.Instance.transformField[0].text);
+            if (!float.TryParse(Config.Instance.transformField[0].text, out inf.x)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.position = inf;
         }
         else if(conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.position;
-            inf.x = float.Parse(Config.Instance.transformField[0].text);
+            if (!float.TryParse(Config.Instance.transformField[0].text, out inf.x)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.position = inf;
         }
     }
@@ -335,13 +343,13 @@ public class Config : MonoBehaviour
         if (conMenuTog[3].isOn)
         {
             Vector3 inf = MeshManager.Instance.meshParent.transform.position;
-            inf.y = float.Parse(Config.Instance.transformField[1].text);
+            if (!float.TryParse(Config.Instance.transformField[1].text, out inf.y)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.position = inf;
         }
         else if (conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.position;
-            inf.y = float.Parse(Config.Instance.transformField[1].text);
+            if (!float.TryParse(Config.Instance.transformField[1].text, out inf.y)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.position = inf;
         }
     }
@@ -351,13 +359,13 @@ public class Config : MonoBehaviour
         if (conMenuTog[3].isOn)
         {
             Vector3 inf = MeshManager.Instance.meshParent.transform.position;
-            inf.z = float.Parse(Config.Instance.transformField[2].text);
+            if (!float.TryParse(Config.Instance.transformField[2].text, out inf.z)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.position = inf;
         }
         else if (conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.position;
-            inf.z = float.Parse(Config.Instance.transformField[2].text);
+            if (!float.TryParse(Config.Instance.transformField[2].text, out inf.z)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.position = inf;
         }
     }
@@ -366,13 +374,13 @@ public class Config : MonoBehaviour
     {
         if (conMenuTog[3].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[3].text);
+            if (!int.TryParse(Config.Instance.transformField[3].text, out int inf)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.localRotation = Quaternion.Euler(inf, Config.Instance.objAngle.y, Config.Instance.objAngle.z);
             Config.Instance.objAngle.x = inf;
         }
         else if (conMenuTog[4].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[3].text);
+            if (!int.TryParse(Config.Instance.transformField[3].text, out int inf)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localRotation = Quaternion.Euler(inf, Config.Instance.groAngle.y, Config.Instance.groAngle.z);
             Config.Instance.groAngle.x = inf;
         }
@@ -382,13 +390,13 @@ public class Config : MonoBehaviour
     {
         if (conMenuTog[3].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[4].text);
+            if (!int.TryParse(Config.Instance.transformField[4].text, out int inf)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.localRotation = Quaternion.Euler(Config.Instance.objAngle.x, inf, Config.Instance.objAngle.z);
             Config.Instance.objAngle.y = inf;
         }
         else if (conMenuTog[4].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[4].text);
+            if (!int.TryParse(Config.Instance.transformField[4].text, out int inf)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localRotation = Quaternion.Euler(Config.Instance.groAngle.x, inf, Config.Instance.groAngle.z);
             Config.Instance.groAngle.y = inf;
         }
@@ -398,13 +406,13 @@ public class Config : MonoBehaviour
     {
         if (conMenuTog[3].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[5].text);
+            if (!int.TryParse(Config.Instance.transformField[5].text, out int inf)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.localRotation = Quaternion.Euler(Config.Instance.objAngle.x, Config.Instance.objAngle.y, inf);
             Config.Instance.objAngle.z = inf;
         }
         else if (conMenuTog[4].isOn)
         {
-            int inf = int.Parse(Config.Instance.transformField[5].text);
+            if (!int.TryParse(Config.Instance.transformField[5].text, out int inf)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localRotation = Quaternion.Euler(Config.Instance.groAngle.x, Config.Instance.groAngle.y, inf);
             Config.Instance.groAngle.z = inf;
         }
@@ -417,18 +425,19 @@ public class Config : MonoBehaviour
             Vector3 inf = MeshManager.Instance.meshParent.transform.localScale;
             if(reverseToggle.isOn)
             {
-                inf.x = float.Parse(Config.Instance.transformField[6].text) * -1;
+                if (!float.TryParse(Config.Instance.transformField[6].text, out inf.x)) { NumberError(); return; }
+                inf.x *= -1;
             }
             else if (!reverseToggle.isOn)
             {
-                inf.x = float.Parse(Config.Instance.transformField[6].text);
+                if (!float.TryParse(Config.Instance.transformField[6].text, out inf.x)) { NumberError(); return; }
             }
             MeshManager.Instance.meshParent.transform.localScale = inf;
         }
         else if (conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.localScale;
-            inf.x = float.Parse(Config.Instance.transformField[6].text);
+            if (!float.TryParse(Config.Instance.transformField[6].text, out inf.x)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localScale = inf;
         }
     }
@@ -438,13 +447,13 @@ public class Config : MonoBehaviour
         if (conMenuTog[3].isOn)
         {
             Vector3 inf = MeshManager.Instance.meshParent.transform.localScale;
-            inf.y = float.Parse(Config.Instance.transformField[7].text);
+            if (!float.TryParse(Config.Instance.transformField[7].text, out inf.y)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.localScale = inf;
         }
         else if (conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.localScale;
-            inf.y = float.Parse(Config.Instance.transformField[7].text);
+            if (!float.TryParse(Config.Instance.transformField[7].text, out inf.y)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localScale = inf;
         }
     }
@@ -454,13 +463,13 @@ public class Config : MonoBehaviour
         if (conMenuTog[3].isOn)
         {
             Vector3 inf = MeshManager.Instance.meshParent.transform.localScale;
-            inf.z = float.Parse(Config.Instance.transformField[8].text);
+            if (!float.TryParse(Config.Instance.transformField[8].text, out inf.z)) { NumberError(); return; }
             MeshManager.Instance.meshParent.transform.localScale = inf;
         }
         else if (conMenuTog[4].isOn)
         {
             Vector3 inf = Ground.Instance.groundParent.transform.localScale;
-            inf.z = float.Parse(Config.Instance.transformField[8].text);
+            if (!float.TryParse(Config.Instance.transformField[8].text, out inf.z)) { NumberError(); return; }
             Ground.Instance.groundParent.transform.localScale = inf;
         }
     }
