@@ -83,8 +83,8 @@ public class CameraView : MonoBehaviour
             #endregion
 
             //追加データを開く
-            if (Input.GetKey(KeyCode.RightControl) && Input.GetKey(KeyCode.A) ||
-                Input.GetKey(KeyCode.LeftControl) && Input.GetKey(KeyCode.A))
+            if (Input.GetKey(KeyCode.RightControl) && Input.GetKeyDown(KeyCode.A) ||
+                Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.A)) //押し続けでダイアログを開き直さない
             {
                 addItem.OpenItemFile();
             }
@@ -139,6 +139,7 @@ public class CameraView : MonoBehaviour
         File.WriteAllBytes(file, bytes);
 
         Destroy(capturedTexture);
+        if (centerClippedTexture != capturedTexture) { Destroy(centerClippedTexture); } //正方形でない時に切り抜いたテクスチャも破棄
         #endregion
 
         MeshManager.Instance.meshRenderer.enabled = false;
