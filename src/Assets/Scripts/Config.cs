@@ -563,6 +563,7 @@ public class Config : MonoBehaviour
         Texture2D tex = new Texture2D(2, 2);
         byte[] ims = MeshManager.Instance.TexBinaryRead(Application.dataPath + String.Format("\\StreamingAssets\\Save\\SaveThumbnail{0}.png", i));
         tex.LoadImage(ims);
+        Destroy(Config.Instance.saveRawImage[i].texture); //前に読み込んだサムネイルを破棄
         Config.Instance.saveRawImage[i].texture = tex;
     }
 

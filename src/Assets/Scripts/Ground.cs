@@ -170,6 +170,7 @@ public class Ground : MonoBehaviour
             {
                 //色を代入
                 Instance.clr = dia.Color;
+                dia.Dispose();
                 //テクスチャ色替え
                 float r = Instance.clr.R / 255f;
                 float g = Instance.clr.G / 255f;
@@ -185,6 +186,7 @@ public class Ground : MonoBehaviour
 
                 return;
             }
+            dia.Dispose();
             Instance.patternTX.text = "";
             Instance.texPath = Application.dataPath + @"\StreamingAssets\共有フォルダ\Color.png";
             return;
