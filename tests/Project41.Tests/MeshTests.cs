@@ -122,6 +122,14 @@ public class MeshTests : Scene
         Assert.Contains(grey, item);
         Run("key LeftShift W", "set ItemGanma isOn false", "call AddItemConfig ItemGanmaToggle", "call Message YesButton");
         Assert.False(MessageShown);
+
+        // 面もusemtlもない.obj
+        string points = Model("points", "v 0 0 0\nv 1 0 0\n", "newmtl Red\nKd 1 0 0\n");
+        Player.LoadScene();
+        Open(points);
+        AddItem(points);
+        Assert.Contains("MeshFilter: 0 vertices\n    submesh 0: 0 indices Triangles", Run("show MeshObject"));
+        Assert.Contains("MeshFilter: 0 vertices\n    submesh 0: 0 indices Triangles", Run("show Item0"));
     }
 
     [Fact]

@@ -139,7 +139,7 @@ public class AdditionalItems : MonoBehaviour
             }
         }
         //usemtlより前に面がある（usemtlがない）場合、名前のないマテリアルを先頭に置く
-        if (items[iNum].objLines.TakeWhile(o => o.IndexOf("usemtl ") < 0).Any(o => o.StartsWith("f ")))
+        if (items[iNum].objLines.TakeWhile(o => o.IndexOf("usemtl ") < 0).Any(o => o.StartsWith("f ")) || !items[iNum].objLines.Any(o => o.IndexOf("usemtl ") >= 0))
         {
             items[iNum].objLines = items[iNum].objLines.Prepend("usemtl ");
         }

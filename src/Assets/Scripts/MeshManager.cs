@@ -96,7 +96,7 @@ public class MeshManager : MonoBehaviour
         }
 
         //usemtlより前に面がある（usemtlがない）場合、名前のないマテリアルを先頭に置く
-        if (objLines.TakeWhile(o => o.IndexOf("usemtl ") < 0).Any(o => o.StartsWith("f "))) { objLines = objLines.Prepend("usemtl "); }
+        if (objLines.TakeWhile(o => o.IndexOf("usemtl ") < 0).Any(o => o.StartsWith("f ")) || !objLines.Any(o => o.IndexOf("usemtl ") >= 0)) { objLines = objLines.Prepend("usemtl "); }
 
         //ライン数(objLines)の中でusemtlで始まる行のみ取得→マテリアル数分配列
         IEnumerable<string> usemtl = objLines.Where(o => o.IndexOf("usemtl ") >= 0);
