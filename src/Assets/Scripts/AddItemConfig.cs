@@ -471,6 +471,7 @@ public class AddItemConfig : MonoBehaviour
                 if (addItem.items.Count == 0)
                 {
                     addItem.items.Clear();
+                    Instance.curObj = addItem.gameObject; //削除したオブジェクトを指したままにせず、Startと同じAddItemsに戻す
                 }
 
                 ItemConfigReset();
