@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using Vector3 = UnityEngine.Vector3;
 
@@ -33,13 +34,15 @@ public class MeshTests : Scene
     }
 
     [Fact]
-    public void StraightCornersAreCutWithoutACrashOrAHangInTheModelAndItsItems()
+    public async Task StraightCornersAreCutWithoutACrashOrAHangInTheModelAndItsItems()
     {
         // 一辺に2点のある長方形と、どの角も179度以上の400角形
         string disc = string.Concat(Enumerable.Range(0, 400).Select(i => $"v {100 * System.Math.Cos(i * System.Math.PI / 200):0.####} {100 * System.Math.Sin(i * System.Math.PI / 200):0.####} 0\n"));
         string obj = Model("straight", "v 2 0 0\nv 3 0 0\nv 3 2 0\nv 0 2 0\nv 0 0 0\nv 1 0 0\n" + disc + "usemtl Edge\nf 1 2 3 4 5 6\nusemtl Disc\nf " +
             string.Join(" ", Enumerable.Range(7, 400)) + "\n", "newmtl Edge\nKd 1 1 1\nnewmtl Disc\nKd 1 1 1\n");
-        Assert.True(System.Threading.Tasks.Task.Run(() => { Open(obj); AddItem(obj); }).Wait(10000));
+        Task cut = Task.Run(() => { Open(obj); AddItem(obj); });
+        Assert.Same(cut, await Task.WhenAny(cut, Task.Delay(10000)));
+        await cut;
 
         AdditionalItems item = Get<AdditionalItems>("AddItems").items[0];
         Assert.Equal(6, Area(MeshManager.Instance.vertMap, MeshManager.Instance.subMap[0].indices), 4);
